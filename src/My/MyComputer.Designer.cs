@@ -1,0 +1,17 @@
+#pragma warning disable 1591
+
+namespace Braranex.VisualizzaDoc.WinApp.My
+{
+    [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
+    [global::System.CodeDom.Compiler.GeneratedCode("MyTemplate", "8.0.0.0")]
+    internal class MyComputer : global::Microsoft.VisualBasic.Devices.Computer
+    {
+        [global::System.Diagnostics.DebuggerHidden()]
+        [global::System.ComponentModel.EditorBrowsable(global::System.ComponentModel.EditorBrowsableState.Never)]
+        public MyComputer() : base()
+        {
+        }
+    }
+}
+
+#pragma warning restore 1591
