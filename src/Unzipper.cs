@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Obretor.Net.Tools.SDK.Core;
+using Aves.Net.Tools.SDK.Core;
 using Ionic.Zip;
 
 
