@@ -715,7 +715,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 		private string leggi(string Sez, ref string Key, string File)
 		{
 			string valore = new string('\0', 255);
-			Int16 retVal = Conversions.ToShort(Utils.GetPrivateProfileString(Sez, Key, "", valore, 255, File));
+			Int16 retVal = Conversions.ToShort(Utils.GetPrivateProfileString(Sez, Key, "", ref valore, 255, File));
 
 			valore = Strings.Left(valore, retVal);
 			return valore;

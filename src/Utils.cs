@@ -136,7 +136,7 @@ namespace Braranex.VisualizzaDoc.WinApp
         /// <param name="nSize"></param>
         /// <param name="lpFileName"></param>
         /// <returns></returns>
-        public static object GetPrivateProfileString(string lpApplicationName, string lpKeyName, string lpDefault, string lpReturnedString, int nSize, string lpFileName)
+        public static object GetPrivateProfileString(string lpApplicationName, string lpKeyName, string lpDefault, ref string lpReturnedString, int nSize, string lpFileName)
         {
             return _GetPrivateProfileString(ref lpApplicationName, ref lpKeyName, ref lpDefault, ref lpReturnedString, nSize, ref lpFileName);
         }
