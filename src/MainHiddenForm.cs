@@ -910,7 +910,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 				var cbData = System.Windows.Forms.Clipboard.GetText();
 
 				if (cbData.StartsWith("@AVES", System.StringComparison.CurrentCultureIgnoreCase) == false)
-					return 0;
+					return -1;
 
 				var nlIdx = cbData.IndexOf("\r");
 				string firstLine;
