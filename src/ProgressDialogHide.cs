@@ -4,8 +4,8 @@ using System.Windows.Forms;
 namespace Braranex.VisualizzaDoc.WinApp
 {
     /// <summary>
-    /// Small modeless dialog that shows the progress of an operation: the title in its caption,
-    /// a message, a detail and, at the end, an icon with the result.
+    /// Small modeless dialog that shows the progress of an operation: a title, a message, a detail
+    /// and, at the end, an icon with the result.
     /// </summary>
     public class ProgressDialogHide : Form
     {
@@ -14,6 +14,7 @@ namespace Braranex.VisualizzaDoc.WinApp
             Information
         }
 
+        private readonly Label _Title = new Label();
         private readonly Label _Message = new Label();
         private readonly Label _Detail = new Label();
         private readonly PictureBox _Icon = new PictureBox();
@@ -21,10 +22,12 @@ namespace Braranex.VisualizzaDoc.WinApp
         public ProgressDialogHide()
         {
             _Icon.SetBounds(12, 12, 32, 32);
-            _Message.SetBounds(56, 12, 300, 20);
-            _Detail.SetBounds(56, 36, 300, 20);
-            Controls.AddRange(new Control[] { _Icon, _Message, _Detail });
-            ClientSize = new Size(370, 68);
+            _Title.SetBounds(56, 12, 300, 20);
+            _Title.Font = new Font(Font, FontStyle.Bold);
+            _Message.SetBounds(56, 36, 300, 20);
+            _Detail.SetBounds(56, 60, 300, 20);
+            Controls.AddRange(new Control[] { _Icon, _Title, _Message, _Detail });
+            ClientSize = new Size(370, 92);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             ControlBox = false;
             StartPosition = FormStartPosition.CenterScreen;
@@ -55,7 +58,7 @@ namespace Braranex.VisualizzaDoc.WinApp
         private void Report(string title, string message, string detail, Icon icon)
         {
             if (title != null)
-                Text = title;
+                Text = _Title.Text = title;
             _Message.Text = message;
             _Detail.Text = detail;
             _Icon.Image = icon == null ? null : icon.ToBitmap();
