@@ -14,10 +14,10 @@ namespace VisualizzaDoc.Tests
         public void TerminalJobPutsTheInstructionsOnTheClipboardAndEndsWhenTheClientHasThem()
         {
             using (var host = new Host())
-            using (var program = host.Start("@AVES=LOCALE\n@NOME=DOC001   \n@AVES=?"))
+            using (var program = host.Start("@AVES=LOCALE\n@PERC=/archivio/   \n@AVES=?"))
             {
                 var version = typeof(MainHiddenForm).Assembly.GetName().Version;
-                Assert.Equal($"@AVES=LOCALE\n@AVES=VISUAL\n@VERSIONE={version}\n@NOME=DOC001\n@AVES=LOCALENC", WaitForClipboard("@VERSIONE="));
+                Assert.Equal($"@AVES=LOCALE\n@AVES=VISUAL\n@VERSIONE={version}\n@PERC=/archivio/\n@AVES=LOCALENC", WaitForClipboard("@VERSIONE="));
 
                 Answer("@AVES=VISUALIZ");
 
