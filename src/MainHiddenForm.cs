@@ -434,6 +434,10 @@ namespace Braranex.VisualizzaDoc.WinApp
 					}
 					catch (Exception)
 					{
+						if (uz is object)
+						{
+							uz.Dispose();
+						}
 						tryPswCount = checked(tryPswCount + 1);
 					}
 				}
@@ -970,7 +974,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 				while (!FileSystem.EOF(nFile))
 				{
 					var cData = FileSystem.LineInput(nFile);
-					cData.Replace("@NOME", "@NOMD", true);
+					cData = cData.Replace("@NOME", "@NOMD", true);
 					idx = (Int16)(idx + 1);
 
 					if (idx == 2)
@@ -1075,7 +1079,9 @@ namespace Braranex.VisualizzaDoc.WinApp
 					MyApp.ProgressDialog.ReportError(null, "Il client non risponde, operazione annullata");
 					MyApp.ProgressDialog.Hide();
 
+					TerminalWaiterTimer.Stop();
 					Close();
+					return;
 				}
 
 				var dataTransferResult = TerminalWorker_CheckDataGrabbing(terminalDataInputFilePath);

@@ -25,12 +25,14 @@ namespace Braranex.VisualizzaDoc.WinApp
         {
             get
             {
-                // Built once and cached as one-character strings for the string-matching helpers.
+                // Built once and cached as one-character strings for the string-matching helpers;
+                // the directory separators are left out, as entry names use them for folders.
                 if (_InvalidFilesChars == null)
                 {
                     List<string> InvalidFilesCharsList = new List<string>();
                     foreach (var item in (System.IO.Path.GetInvalidFileNameChars()))
-                        InvalidFilesCharsList.Add(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(item));
+                        if (item != System.IO.Path.DirectorySeparatorChar && item != System.IO.Path.AltDirectorySeparatorChar)
+                            InvalidFilesCharsList.Add(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(item));
                     _InvalidFilesChars = InvalidFilesCharsList.ToArray();
                 }
                 return _InvalidFilesChars;
@@ -82,7 +84,9 @@ namespace Braranex.VisualizzaDoc.WinApp
         /// <param name="zipFilePath"></param>
         public void Load(string zipFilePath, string password)
         {
-            // Cleared first so a failed open leaves no earlier archive in use.
+            // Closed and cleared first so a failed open leaves no earlier archive in use.
+            if (_zip != null)
+                _zip.Dispose();
             _zip = null;
             ZipFile zip = new ZipFile(zipFilePath);
             zip.Password = password;

@@ -16,7 +16,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 
         [DllImport("user32", EntryPoint = "PostMessageA", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        private static extern long _PostMessage(int hwnd, int wMsg, long wParam, int lParam);
+        private static extern int _PostMessage(int hwnd, int wMsg, int wParam, int lParam);
 
         [DllImport("user32", EntryPoint = "SetWindowPos", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         private static extern int _SetWindowPos(int hwnd, int hWndInsertAfter, int x, int y, int cx, int cy, int wFlags);

@@ -50,22 +50,25 @@ namespace VisualizzaDoc.Tests
         }
 
         [Fact]
-        public void EntriesWithAnInvalidFileNameCharacterAreRenamedInTheArchive()
+        public void OnlyEntriesWithAnInvalidFileNameCharacterAreRenamedInTheArchive()
         {
             using (var host = new Host())
             {
-                var zipPath = host.Zip("DOC007", "cartella/doc007.txt", "testo");
+                var zipPath = host.Zip("DOC007", "cartella/doc007.txt", "testo", "doc\0.txt", "altro");
 
                 using (var uz = new Unzipper())
                 {
                     uz.Load(zipPath, Host.Password("DOC007"));
                     var renamed = uz.GetsAndRenameInvalidZipEntries();
-                    Assert.Equal("cartella§doc007.txt", renamed["cartella/doc007.txt"]);
-                    Assert.Equal("cartella§doc007.txt", uz[0]);
+                    Assert.Equal("doc§.txt", renamed["doc\0.txt"]);
+                    Assert.Single(renamed);
+                    Assert.Equal("cartella/doc007.txt", uz[0]);
                 }
 
-                // Written back to the archive: its code page keeps § as another character.
-                Assert.DoesNotContain('/', Assert.Single(Unzipper.GetContainedFiles(zipPath)));
+                // Written back to the archive, the folder kept: its code page keeps § as another character.
+                var names = Unzipper.GetContainedFiles(zipPath);
+                Assert.Contains("cartella/doc007.txt", names);
+                Assert.DoesNotContain("doc\0.txt", names);
             }
         }
     }
