@@ -7,17 +7,12 @@ using Aves.Net.Tools.SDK.Core;
 
 using System.Diagnostics;
 
-using System.ComponentModel;
-using System.IO;
 using System.Text;
-
-using System.Collections.Generic;
 
 using System.Runtime.CompilerServices;
 using Microsoft.VisualBasic.CompilerServices;
 using Microsoft.VisualBasic;
 using System.Windows.Forms;
-using System;
 
 namespace Braranex.VisualizzaDoc.WinApp
 {
