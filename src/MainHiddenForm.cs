@@ -74,7 +74,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 			try
 			{
-				object isaveNew = false;
+				bool inviaMail = false;
 				bool forzaLocale = false;
 
 				retVal = false;
@@ -82,7 +82,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 				{
 					NOMEFILE = Aves.Net.Tools.SDK.Core.ApplicationsUtils.GetFullCommandLine();
 
-                    var var = checked(NOMEFILE.IndexOf(".ave", StringComparison.CurrentCultureIgnoreCase) + 1);
+                    var avePos = checked(NOMEFILE.IndexOf(".ave", StringComparison.CurrentCultureIgnoreCase) + 1);
 
                     if (Strings.InStr(NOMEFILE, "@LOCALE", CompareMethod.Binary) > 0)
 					{
@@ -91,8 +91,8 @@ namespace Braranex.VisualizzaDoc.WinApp
 					}
 					else
 					{
-						Password = Strings.Mid(NOMEFILE, Conversions.ToInteger(checked(var + 5)));
-						NOMEFILE = Strings.Mid(NOMEFILE, 1, Conversions.ToInteger(checked(var + 3)));
+						Password = Strings.Mid(NOMEFILE, Conversions.ToInteger(checked(avePos + 5)));
+						NOMEFILE = Strings.Mid(NOMEFILE, 1, Conversions.ToInteger(checked(avePos + 3)));
 					}
 				}
 
@@ -133,7 +133,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 							{
 								Mail = cambiaDominioEmail(Strings.Mid(LineInput, 7));
 
-								isaveNew = true;
+								inviaMail = true;
 							}
 							else if (Record == "@OGGE=")
 							{
@@ -178,13 +178,13 @@ namespace Braranex.VisualizzaDoc.WinApp
 					if (!String.IsNullOrEmpty(DOWNLOAD))
 					{
 						{
-							var withBlock = FileSystem.Dir(PERCDEST + DOWNLOAD + "*", FileAttribute.Normal);
+							var fileToDelete = FileSystem.Dir(PERCDEST + DOWNLOAD + "*", FileAttribute.Normal);
 
-							while (Strings.Len(withBlock) > 0)
+							while (Strings.Len(fileToDelete) > 0)
 							{
-								FileSystem.Kill(PERCDEST + withBlock);
+								FileSystem.Kill(PERCDEST + fileToDelete);
 
-								withBlock = FileSystem.Dir();
+								fileToDelete = FileSystem.Dir();
 							}
 						}
 
@@ -217,7 +217,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 					NOMEFILE = fiUnzip.Name;
 
-					if (Conversions.ToBoolean(Operators.CompareObjectEqual(isaveNew, true, false)))
+					if (inviaMail)
 					{
 						var corpoMail = "Invio mail da Aves";
 						creaFileSendMail(Aves.Net.Tools.SDK.Core.PathsUtils.CombineWinPath(percorsoUnzip, NOMEFILE), oggettoMail, corpoMail);
@@ -503,7 +503,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 		private bool aveFileIsTerminalFile(string filePath)
 		{
-			using (var sr = new StreamReader(NOMEFILE))
+			using (var sr = new StreamReader(filePath))
 			{
 				while (sr.Peek() >= 0)
 				{
@@ -754,7 +754,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
-		public void AppendErrorOnResponseFile(string PercOUTPUT, string Nqry, ref object renamedString)
+		public void AppendErrorOnResponseFile(string PercOUTPUT, string Nqry, ref object errorMessage)
 		{
 			if (!FlagEXPO)
 			{
@@ -769,7 +769,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 				FileSystem.FileOpen(nFile, Conversions.ToString(path), OpenMode.Output, OpenAccess.Default, OpenShare.Default, -1);
 
-				FileSystem.PrintLine(nFile, Operators.ConcatenateObject("VisualizzaDoc", renamedString));
+				FileSystem.PrintLine(nFile, Operators.ConcatenateObject("VisualizzaDoc", errorMessage));
 
 				FileSystem.FileClose(new int[] { nFile });
 			}
