@@ -67,7 +67,6 @@ namespace Braranex.VisualizzaDoc.WinApp
         [MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
 		private bool Start()
 		{
-			bool retVal = false;
 			string DOWNLOAD = string.Empty;
 			string oggettoMail = string.Empty;
 			Utils.ExecuteShellCommandResultInfo sCmdRes = null;
@@ -77,22 +76,21 @@ namespace Braranex.VisualizzaDoc.WinApp
 				bool inviaMail = false;
 				bool forzaLocale = false;
 
-				retVal = false;
 				Password = string.Empty;
 				{
 					NOMEFILE = Aves.Net.Tools.SDK.Core.ApplicationsUtils.GetFullCommandLine();
 
-                    var avePos = checked(NOMEFILE.IndexOf(".ave", StringComparison.CurrentCultureIgnoreCase) + 1);
+                    var avePos = NOMEFILE.IndexOf(".ave", StringComparison.CurrentCultureIgnoreCase) + 1;
 
                     if (Strings.InStr(NOMEFILE, "@LOCALE", CompareMethod.Binary) > 0)
 					{
 						forzaLocale = true;
-						NOMEFILE = Strings.Mid(NOMEFILE, 1, checked(Strings.InStr(NOMEFILE, "@LOCALE", CompareMethod.Binary) - 2));
+						NOMEFILE = Strings.Mid(NOMEFILE, 1, Strings.InStr(NOMEFILE, "@LOCALE", CompareMethod.Binary) - 2);
 					}
 					else
 					{
-						Password = Strings.Mid(NOMEFILE, Conversions.ToInteger(checked(avePos + 5)));
-						NOMEFILE = Strings.Mid(NOMEFILE, 1, Conversions.ToInteger(checked(avePos + 3)));
+						Password = Strings.Mid(NOMEFILE, avePos + 5);
+						NOMEFILE = Strings.Mid(NOMEFILE, 1, avePos + 3);
 					}
 				}
 
@@ -105,11 +103,11 @@ namespace Braranex.VisualizzaDoc.WinApp
 				{
 					int nFile = FileSystem.FreeFile();
 
-					FileSystem.FileOpen(Conversions.ToInteger(nFile), NOMEFILE, OpenMode.Input, OpenAccess.Default, OpenShare.Default, -1);
+					FileSystem.FileOpen(nFile, NOMEFILE, OpenMode.Input, OpenAccess.Default, OpenShare.Default, -1);
 					{
-						while (!FileSystem.EOF(Conversions.ToInteger(nFile)))
+						while (!FileSystem.EOF(nFile))
 						{
-							string LineInput = FileSystem.LineInput(Conversions.ToInteger(nFile));
+							string LineInput = FileSystem.LineInput(nFile);
 							string Record = Strings.Mid(LineInput, 1, 6);
 
 							if (Record == "@PERC=")
@@ -167,7 +165,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 						}
 					}
 
-					FileSystem.FileClose(new int[] { Conversions.ToInteger(nFile) });
+					FileSystem.FileClose(nFile);
 
 					var errFilePath = $"{PercOUTPUT}R{Nqry}.ERR";
 					if (System.IO.File.Exists(errFilePath))
@@ -329,24 +327,19 @@ namespace Braranex.VisualizzaDoc.WinApp
 					return false;
 				}
 			}
-			catch (AppManagedException exAm)
+			catch (AppManagedException er)
 			{
-				AppManagedException er = exAm;
-
 				ShowWarningMessage(er.CustomerErrorMessage);
 
-                object errorMessage = er.InternalErrorMessage;
-
-                AppendErrorOnResponseFile(PercOUTPUT, Nqry, ref errorMessage);
+                AppendErrorOnResponseFile(PercOUTPUT, Nqry, er.InternalErrorMessage);
 
 				My.MyProject.Computer.Clipboard.SetText("@AVES=ANNULLAT");
 
 				return false;
 			}
-			catch (Exception ex)
+			catch (Exception er)
 			{
-				ProjectData.SetProjectError(ex);
-				Exception er = ex;
+				ProjectData.SetProjectError(er);
 
 				MyApp.Logs.AppendError(er);
 
@@ -355,15 +348,13 @@ namespace Braranex.VisualizzaDoc.WinApp
 					MyApp.Logs.AppendError("File non trovato");
 					ShowWarningMessage("Impossibile trovare o aprire il file.");
 
-                    object errorMessage = er.Message;
-                    AppendErrorOnResponseFile(PercOUTPUT, Nqry, ref errorMessage);
+                    AppendErrorOnResponseFile(PercOUTPUT, Nqry, er.Message);
 				}
 				else
 				{
 					ShowWarningMessage("Si è verificato un errore imprevisto, consultare i log per maggiori informazioni");
 
-                    object errorMessage = er.Message;
-                    AppendErrorOnResponseFile(PercOUTPUT, Nqry, ref errorMessage);
+                    AppendErrorOnResponseFile(PercOUTPUT, Nqry, er.Message);
 				}
 
 				My.MyProject.Computer.Clipboard.SetText("@AVES=ANNULLAT");
@@ -433,7 +424,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 						{
 							uz.Dispose();
 						}
-						tryPswCount = checked(tryPswCount + 1);
+						tryPswCount++;
 					}
 				}
 
@@ -450,7 +441,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 				if (uz is object)
 				{
-					for (var idx = 0; idx <= checked(uz.FileCount - 1); idx++)
+					for (var idx = 0; idx <= uz.FileCount - 1; idx++)
 					{
                         if (String.IsNullOrEmpty(uz[idx]))
 						{
@@ -481,14 +472,12 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 				return new FileInfo(uz[0]);
 			}
-			catch (AppManagedException exAm)
+			catch (AppManagedException)
 			{
-				AppManagedException ex = exAm;
-				throw ex;
+				throw;
 			}
-			catch (Exception exGeneric)
+			catch (Exception ex)
 			{
-				Exception ex = exGeneric;
 				throw new AppManagedException("Impossibile estrarre il documento dall'archivio a causa di un errore imprevisto", ex.Message);
 			}
 			finally
@@ -629,24 +618,22 @@ namespace Braranex.VisualizzaDoc.WinApp
 			{
 				var Path = WorkingDir + "mail.txt";
 
-				short nFile = checked((short)FileSystem.FreeFile());
+				var nFile = FileSystem.FreeFile();
 
 				FileSystem.FileOpen(nFile, Path, OpenMode.Output, OpenAccess.Default, OpenShare.Default, -1);
 				{
-					var withBlock = nFile;
-
-					FileSystem.PrintLine(withBlock, "@BOM_=");
-					FileSystem.PrintLine(withBlock, "@A___=" + Mail);
-					FileSystem.PrintLine(withBlock, "@CC__=");
-					FileSystem.PrintLine(withBlock, "@OGGE=" + oggetto);
-					FileSystem.PrintLine(withBlock, "@TIPO=ARCHIVIADOC");
-					FileSystem.PrintLine(withBlock, "@CORP=" + corpo);
-					FileSystem.PrintLine(withBlock, "@FILE=" + allegato);
-					FileSystem.PrintLine(withBlock, "@SHOW=SI");
-					FileSystem.PrintLine(withBlock, "@EOM_=");
+					FileSystem.PrintLine(nFile, "@BOM_=");
+					FileSystem.PrintLine(nFile, "@A___=" + Mail);
+					FileSystem.PrintLine(nFile, "@CC__=");
+					FileSystem.PrintLine(nFile, "@OGGE=" + oggetto);
+					FileSystem.PrintLine(nFile, "@TIPO=ARCHIVIADOC");
+					FileSystem.PrintLine(nFile, "@CORP=" + corpo);
+					FileSystem.PrintLine(nFile, "@FILE=" + allegato);
+					FileSystem.PrintLine(nFile, "@SHOW=SI");
+					FileSystem.PrintLine(nFile, "@EOM_=");
 				}
 
-				FileSystem.FileClose(new int[] { nFile });
+				FileSystem.FileClose(nFile);
 			}
 		}
 
@@ -655,7 +642,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 		{
 			if (!string.IsNullOrEmpty(PercOUTPUT) && System.IO.Directory.Exists(PercOUTPUT))
 			{
-				var nFile = checked((short)FileSystem.FreeFile());
+				var nFile = FileSystem.FreeFile();
 
 
 				string retStatus;
@@ -679,7 +666,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 				FileSystem.PrintLine(nFile, retStatus);
 
-				FileSystem.FileClose(new int[] { nFile });
+				FileSystem.FileClose(nFile);
 			}
 		}
 
@@ -698,8 +685,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 				if (Operators.CompareString(FileSystem.Dir(My.MyProject.Application.Info.DirectoryPath + @"\" + "email.ini", FileAttribute.Normal), "", false) != 0)
 				{
-                    string domainKey = emailDomain;
-                    var newDomain = leggi("Email", ref domainKey, My.MyProject.Application.Info.DirectoryPath + @"\" + "email.ini");
+                    var newDomain = leggi("Email", emailDomain, My.MyProject.Application.Info.DirectoryPath + @"\" + "email.ini");
 
 					if (Operators.CompareString(newDomain, "", false) != 0)
 					{
@@ -711,10 +697,10 @@ namespace Braranex.VisualizzaDoc.WinApp
 			return retVal;
 		}
 
-		private string leggi(string Sez, ref string Key, string File)
+		private string leggi(string Sez, string Key, string File)
 		{
 			string valore = new string('\0', 255);
-			Int16 retVal = Conversions.ToShort(Utils.GetPrivateProfileString(Sez, Key, "", ref valore, 255, File));
+			int retVal = Utils.GetPrivateProfileString(Sez, Key, "", ref valore, 255, File);
 
 			valore = Strings.Left(valore, retVal);
 			return valore;
@@ -754,7 +740,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
-		public void AppendErrorOnResponseFile(string PercOUTPUT, string Nqry, ref object errorMessage)
+		public void AppendErrorOnResponseFile(string PercOUTPUT, string Nqry, string errorMessage)
 		{
 			if (!FlagEXPO)
 			{
@@ -763,15 +749,15 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 			try
 			{
-				object path = PercOUTPUT + "R" + Nqry + ".ERR";
+				var path = PercOUTPUT + "R" + Nqry + ".ERR";
 
-				short nFile = checked((short)FileSystem.FreeFile());
+				var nFile = FileSystem.FreeFile();
 
-				FileSystem.FileOpen(nFile, Conversions.ToString(path), OpenMode.Output, OpenAccess.Default, OpenShare.Default, -1);
+				FileSystem.FileOpen(nFile, path, OpenMode.Output, OpenAccess.Default, OpenShare.Default, -1);
 
-				FileSystem.PrintLine(nFile, Operators.ConcatenateObject("VisualizzaDoc", errorMessage));
+				FileSystem.PrintLine(nFile, "VisualizzaDoc" + errorMessage);
 
-				FileSystem.FileClose(new int[] { nFile });
+				FileSystem.FileClose(nFile);
 			}
 			catch (Exception ex)
 			{
@@ -961,8 +947,8 @@ namespace Braranex.VisualizzaDoc.WinApp
 
 				var sbResult = new System.Text.StringBuilder();
 
-				short idx = 0;
-				var nFile = checked((short)FileSystem.FreeFile());
+				int idx = 0;
+				var nFile = FileSystem.FreeFile();
 
 				FileSystem.FileOpen(nFile, si.InputFilePath, OpenMode.Input, OpenAccess.Default, OpenShare.Default, -1);
 
@@ -970,7 +956,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 				{
 					var cData = FileSystem.LineInput(nFile);
 					cData = cData.Replace("@NOME", "@NOMD", true);
-					idx = (Int16)(idx + 1);
+					idx++;
 
 					if (idx == 2)
 					{
@@ -989,7 +975,7 @@ namespace Braranex.VisualizzaDoc.WinApp
 					}
 				}
 
-				FileSystem.FileClose(new int[] { nFile });
+				FileSystem.FileClose(nFile);
 
 				e.Result = new TerminalWorker_CompletedInfo(si.InputFilePath, sbResult.ToString().TrimEnd(new[] { '\r', '\n' }));
 			}
@@ -1046,10 +1032,8 @@ namespace Braranex.VisualizzaDoc.WinApp
 						}
 				}
 			}
-			catch (Exception ex)
+			catch (Exception er)
 			{
-				Exception er = ex;
-
 				MyApp.Logs.AppendError(er);
 
 				ShowErrorMessage("Si è verificato un errore imprevisto e l'applicazione verrà terminata");

@@ -30,9 +30,9 @@ namespace Braranex.VisualizzaDoc.WinApp
                 if (_InvalidFilesChars == null)
                 {
                     List<string> InvalidFilesCharsList = new List<string>();
-                    foreach (var item in (System.IO.Path.GetInvalidFileNameChars()))
+                    foreach (var item in System.IO.Path.GetInvalidFileNameChars())
                         if (item != System.IO.Path.DirectorySeparatorChar && item != System.IO.Path.AltDirectorySeparatorChar)
-                            InvalidFilesCharsList.Add(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(item));
+                            InvalidFilesCharsList.Add(item.ToString());
                     _InvalidFilesChars = InvalidFilesCharsList.ToArray();
                 }
                 return _InvalidFilesChars;
@@ -88,9 +88,8 @@ namespace Braranex.VisualizzaDoc.WinApp
             if (_zip != null)
                 _zip.Dispose();
             _zip = null;
-            ZipFile zip = new ZipFile(zipFilePath);
-            zip.Password = password;
-            _zip = zip;
+            _zip = new ZipFile(zipFilePath);
+            _zip.Password = password;
             foreach (var item in _zip.Entries)
             {
                 // Opening a reader on the first entry with the password makes a wrong password

@@ -45,7 +45,6 @@ namespace Braranex.VisualizzaDoc.WinApp
                         // Buffers are pre-filled to 260 characters because the API writes into the
                         // existing string storage; the length passed must not exceed it.
                         string lpString = new string(' ', 260);
-                        string lpString1 = new string(' ', 260);
                         _GetWindowText(procToActivate.MainWindowHandle.ToInt32(), ref lpString, 260);
                         // Only a window whose title contains the file name gets the extra message;
                         // the topmost placement below happens either way.
@@ -96,7 +95,7 @@ namespace Braranex.VisualizzaDoc.WinApp
                     {
                         // The extra arguments are appended after the command, separated by one
                         // space, only when non-empty.
-                        argum += string.Format(System.Globalization.CultureInfo.InvariantCulture, " {0}", args, System.Globalization.CultureInfo.InvariantCulture);
+                        argum += string.Format(System.Globalization.CultureInfo.InvariantCulture, " {0}", args);
                     }
                 }
                 else
@@ -136,7 +135,7 @@ namespace Braranex.VisualizzaDoc.WinApp
         /// <param name="nSize"></param>
         /// <param name="lpFileName"></param>
         /// <returns></returns>
-        public static object GetPrivateProfileString(string lpApplicationName, string lpKeyName, string lpDefault, ref string lpReturnedString, int nSize, string lpFileName)
+        public static int GetPrivateProfileString(string lpApplicationName, string lpKeyName, string lpDefault, ref string lpReturnedString, int nSize, string lpFileName)
         {
             return _GetPrivateProfileString(ref lpApplicationName, ref lpKeyName, ref lpDefault, ref lpReturnedString, nSize, ref lpFileName);
         }
@@ -187,7 +186,6 @@ namespace Braranex.VisualizzaDoc.WinApp
 
             public ExecuteShellCommandResultInfo(Process process)
             {
-                _ShellError = ShellErrors.NoError;
                 _Process = process;
                 _ShellError = ShellErrors.NoError;
             }
