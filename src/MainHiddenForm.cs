@@ -395,10 +395,10 @@ namespace Braranex.VisualizzaDoc.WinApp
 							case 1:
 							{
 								Password = string.Empty;
-								var zipFileEntires = Unzipper.GetContainedFiles(zipFilePath);
-								if (zipFileEntires is object && zipFileEntires.Length > 0)
+								var zipFileEntries = Unzipper.GetContainedFiles(zipFilePath);
+								if (zipFileEntries is object && zipFileEntries.Length > 0)
 								{
-									Password = encryptValue(zipFileEntires[0]).ToUpper();
+									Password = encryptValue(zipFileEntries[0]).ToUpper();
 								}
 							}
 
@@ -433,8 +433,8 @@ namespace Braranex.VisualizzaDoc.WinApp
 					throw new AppManagedException("Impossibile estrarre il documento dall'archivio protetto a causa di un errore imprevisto", "Impossibile estrarre il documento dall'archivio protetto a causa del seguente errore: Impossibile individuare una password per decomprimere l'archivio");
 				}
 
-				Dictionary<string, string> listFailedEntryRename = uz.GetsAndRenameInvalidZipEntries();
-				if (listFailedEntryRename is object && listFailedEntryRename.Count > 0)
+				Dictionary<string, string> renamedInvalidEntries = uz.GetsAndRenameInvalidZipEntries();
+				if (renamedInvalidEntries is object && renamedInvalidEntries.Count > 0)
 				{
 					MyApp.Logs.AppendFormatAlert("All'interno del file compresso '{0}' è stato individuato almeno un file con un nome non valido ed è stato conseguentemente rinominato", zipFilePath);
 				}
